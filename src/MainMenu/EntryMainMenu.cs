@@ -1,4 +1,4 @@
-using LORMEVIA.Core.G;
+using static LORMEVIA.Core.G;
 using UnityEngine;
 using UnityEngine.UI;
 

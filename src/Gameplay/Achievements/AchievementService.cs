@@ -37,7 +37,7 @@ namespace LORMEVIA.Gameplay.Achievements
             _tree = tree;
             _events = events;
             // Loads every AchievementSO under a Resources/Achievements folder.
-            _achievements = Resources.LoadAll<AchievementSO>("Achievements");
+            _achievements = UnityEngine.Resources.LoadAll<AchievementSO>("Achievements");
 
             foreach (AchievementSO achievement in _achievements)
             {
@@ -83,7 +83,7 @@ namespace LORMEVIA.Gameplay.Achievements
                     _strategyChosenCounts[chosen.Type] = GetStrategyCount(chosen.Type) + 1;
             }
             // Завершилось основное событие и игрок снова свободен.
-            else if (_previousPhase == GameEventPhase.Active && newPhase == GameEventPhase.Idle)
+            else if (_previousPhase == GameEventPhase.Active && newPhase == GameEventPhase.Waiting)
                 _eventsSurvived++;
 
             // Must be updated before Evaluate so every change is compared with the phase seen just

@@ -1,4 +1,3 @@
-using LORMEVIA.Core.Data;
 using LORMEVIA.Core.DI;
 using LORMEVIA.Gameplay.Resources;
 using LORMEVIA.Gameplay.Evolution;

@@ -17,7 +17,7 @@ namespace LORMEVIA.Gameplay.Events
 
         public GameEventService()
         {
-            _events = Resources.LoadAll<GameEventSO>("GameEvents");
+            _events = UnityEngine.Resources.LoadAll<GameEventSO>("GameEvents");
         }
 
         public event Action Changed;

@@ -1,7 +1,11 @@
 namespace LORMEVIA.Gameplay.Evolution
 {
+    /// <summary>
+    /// Branch a node belongs to; None marks nodes outside any branch.
+    /// </summary>
     public enum EvolutionBranch
     {
+        None,
         Filtration,
         Predation,
         Structure,

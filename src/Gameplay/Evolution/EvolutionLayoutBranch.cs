@@ -1,4 +1,3 @@
-using LORMEVIA.Core.Data;
 using UnityEngine;
 
 namespace LORMEVIA.Gameplay.Evolution
