@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Linq;
+using LORMEVIA.Core;
+using LORMEVIA.Core.Bootstrap;
+using LORMEVIA.Gameplay.Events;
+using LORMEVIA.Gameplay.Evolution;
+using UnityEngine.Audio;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+using Xunit;
+
+namespace Tests
+{
+    public class DataTests : EngineTest
+    {
+        [Fact]
+        public void ShippedData_LaysOutAndResolvesInBothLanguages()
+        {
+            new GameBootstrap().Initialize(new AudioMixer("SFX", "Music"));
+            var nodes = G.EvolutionTreeService.AllNodes;
+
+            var layout = EvolutionTreeLayout.Generate(nodes);
+
+            Assert.Equal(nodes.Count, layout.Positions.Count);
+            var strings = nodes.SelectMany(n => n.Effects.Prepend(n.DisplayName))
+                .Concat(UnityEngine.Resources.LoadAll<GameEventSO>("GameEvents").SelectMany(Strings))
+                .ToList();
+            Assert.Equal(new[] { "en", "ru" }, LocalizationSettings.AvailableLocales.Locales.Select(l => l.Identifier.Code));
+            foreach (Locale locale in LocalizationSettings.AvailableLocales.Locales)
+            {
+                LocalizationSettings.SelectedLocale = locale;
+                Assert.All(strings, s => Assert.DoesNotContain("No translation found", s.GetLocalizedString()));
+            }
+        }
+
+        private static IEnumerable<LocalizedString> Strings(GameEventSO ev)
+        {
+            yield return ev.DisplayName;
+            yield return ev.Description;
+            foreach (EventStrategy s in ev.Strategies)
+            {
+                foreach (LocalizedString line in new[] { s.Description, s.TemporaryEffect1, s.TemporaryEffect2, s.PermanentConsequence1, s.PermanentConsequence2 })
+                {
+                    if (line != null)
+                        yield return line;
+                }
+            }
+        }
+    }
+}

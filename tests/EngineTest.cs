@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Each test starts the stand-in engine afresh, with PlayerPrefs in a file of its own.</summary>
+    public abstract class EngineTest : IDisposable
+    {
+        private readonly string _prefsPath = Path.Combine(Path.GetTempPath(), $"prefs-{Guid.NewGuid():N}.json");
+
+        protected EngineTest()
+        {
+            EngineLoop.PlayerPrefsPath = _prefsPath;
+            EngineLoop.Reset();
+        }
+
+        public virtual void Dispose()
+        {
+            EngineLoop.Reset();
+            File.Delete(_prefsPath);
+        }
+    }
+}
