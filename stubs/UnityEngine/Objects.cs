@@ -164,6 +164,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _components.OfType<T>().FirstOrDefault();
 
+        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
+
         public Component GetComponent(Type type) => _components.FirstOrDefault(type.IsInstanceOfType);
 
         public T GetComponentInParent<T>()
