@@ -18,6 +18,16 @@ namespace LORMEVIA.Gameplay
         private bool _pausedForEventSelection;
         private float _timeScaleBeforeEventSelection = 1f;
 
+        private void Awake()
+        {
+            _testResourceButton.onClick.AddListener(OnTestResourceClicked);
+        }
+
+        private void OnTestResourceClicked()
+        {
+            G.ResourceService.AddEnergy(_energyPerClick);
+        }
+
         private void Update()
         {
             var events = G.GameEventService;
@@ -63,6 +73,7 @@ namespace LORMEVIA.Gameplay
 
         private void OnDestroy()
         {
+            _testResourceButton.onClick.RemoveListener(OnTestResourceClicked);
             RestoreTimeAfterEventSelection();
         }
 

@@ -47,6 +47,8 @@ namespace LORMEVIA.Gameplay.Events
                 SetLine(temporary2Text, strategy.TemporaryEffect2.GetLocalizedString());
             if (strategy.PermanentConsequence1 != null)
                 SetLine(permanent1Text, strategy.PermanentConsequence1.GetLocalizedString());
+            if (strategy.PermanentConsequence2 != null)
+                SetLine(permanent2Text, strategy.PermanentConsequence2.GetLocalizedString());
             // A null impulse line hides impulseText, so the card shows no discount row.
             SetLine(impulseText, BuildImpulseLine(strategy));
 

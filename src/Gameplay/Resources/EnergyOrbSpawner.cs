@@ -72,8 +72,8 @@ namespace LORMEVIA.Gameplay.Resources
 
         private void HandleOrbCollected(bool isByOrbEater)
         {
-            float energy = energyPerOrb * G.GameEventService.EnergyOrbStrategyMultiplier;
-            // Organism pickups give double; e.g. 5 energy × 1 multiplier becomes 10.
+            float energy = energyPerOrb * G.GameEventService.EnergyPerOrbMultiplier * G.GameEventService.EnergyOrbStrategyMultiplier;
+            // Organism pickups give double; e.g. 5 energy with both multipliers at 1 becomes 10.
             if (isByOrbEater) energy *= 2;
             G.ResourceService.AddEnergy(energy);
         }
