@@ -16,6 +16,7 @@ namespace Tests
         {
             EngineLoop.PlayerPrefsPath = _prefsPath;
             EngineLoop.Reset();
+            UnityEngine.Random.InitState(7);
         }
 
         public virtual void Dispose()

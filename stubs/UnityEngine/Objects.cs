@@ -88,7 +88,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal readonly List<Component> _components = new List<Component>();
         [NonSerialized] internal Transform _transform;
-        private bool _activeSelf = true;
+        internal bool _activeSelf = true;
         private string _tag = "Untagged";
 
         public GameObject(string name, params Type[] components)
@@ -455,7 +455,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name, source._transform is RectTransform);
+            var copy = new GameObject(source.name, source._transform is RectTransform) { _activeSelf = source._activeSelf, tag = source.tag };
             map[source] = copy;
             foreach (Component component in source._components)
             {
