@@ -1,7 +1,5 @@
 using System.Reflection;
 using LORMEVIA.Core;
-using LORMEVIA.Core.Bootstrap;
-using UnityEngine.Audio;
 using Xunit;
 
 namespace Tests
@@ -11,7 +9,7 @@ namespace Tests
         [Fact]
         public void Initialize_MakesEveryServiceOfGResolve()
         {
-            new GameBootstrap().Initialize(new AudioMixer("SFX", "Music"));
+            Boot();
 
             foreach (PropertyInfo service in typeof(G).GetProperties(BindingFlags.Public | BindingFlags.Static))
                 Assert.NotNull(service.GetValue(null));

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using LORMEVIA.Core;
-using LORMEVIA.Core.Bootstrap;
 using LORMEVIA.Gameplay.Events;
 using LORMEVIA.Gameplay.Evolution;
-using UnityEngine.Audio;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using Xunit;
@@ -16,7 +14,7 @@ namespace Tests
         [Fact]
         public void ShippedData_LaysOutAndResolvesInBothLanguages()
         {
-            new GameBootstrap().Initialize(new AudioMixer("SFX", "Music"));
+            Boot();
             var nodes = G.EvolutionTreeService.AllNodes;
 
             var layout = EvolutionTreeLayout.Generate(nodes);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using LORMEVIA.Core.Bootstrap;
 using UnityEngine;
+using UnityEngine.Audio;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +20,9 @@ namespace Tests
             EngineLoop.Reset();
             UnityEngine.Random.InitState(7);
         }
+
+        /// <summary>The game's own start of its services.</summary>
+        protected static void Boot() => new GameBootstrap().Initialize(new AudioMixer("SFX", "Music"));
 
         public virtual void Dispose()
         {
