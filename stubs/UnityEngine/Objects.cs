@@ -102,10 +102,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         /// <summary>Builds an object outside the hierarchy, with no messages, for the cloner.</summary>
         internal GameObject(string name, bool rect)
         {
@@ -199,7 +195,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-        public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
     }
 
     public class Behaviour : Component
@@ -220,8 +215,6 @@ namespace UnityEngine
                     Lifecycle.Refresh(_gameObject, false);
             }
         }
-
-        public bool isActiveAndEnabled => _running;
     }
 
     public class MonoBehaviour : Behaviour

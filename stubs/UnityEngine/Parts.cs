@@ -22,19 +22,14 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public AudioMixerGroup outputAudioMixerGroup;
-        [NonSerialized] private bool _playing;
-
-        public bool isPlaying => _playing;
 
         public void PlayOneShot(AudioClip clip) => Print(clip);
 
-        public void Play()
-        {
-            _playing = clip != null;
-            Print(clip);
-        }
+        public void Play() => Print(clip);
 
-        public void Stop() => _playing = false;
+        public void Stop()
+        {
+        }
 
         private void Print(AudioClip sound)
         {
@@ -135,7 +130,6 @@ namespace UnityEngine.Audio
 {
     public sealed class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; internal set; }
     }
 
     /// <summary>Keeps its exposed values; SetFloat changes no sound.</summary>
@@ -148,7 +142,7 @@ namespace UnityEngine.Audio
         public AudioMixer(params string[] groups)
         {
             foreach (string group in groups)
-                _groups.Add(new AudioMixerGroup { name = group, audioMixer = this });
+                _groups.Add(new AudioMixerGroup { name = group });
         }
 
         public bool SetFloat(string name, float value)

@@ -16,11 +16,7 @@ namespace UnityEngine
 
         internal bool Detached => _parent == null && !EngineLoop.Roots.Contains(this);
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public int childCount => _children.Count;
 
