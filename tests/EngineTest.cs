@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using LORMEVIA.Core;
 using LORMEVIA.Core.Bootstrap;
+using LORMEVIA.Gameplay.Evolution;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
@@ -23,6 +26,9 @@ namespace Tests
 
         /// <summary>The game's own start of its services.</summary>
         protected static void Boot() => new GameBootstrap().Initialize(new AudioMixer("SFX", "Music"));
+
+        /// <summary>A shipped evolution node of the booted tree, by its asset name.</summary>
+        protected static EvolutionNodeSO Node(string name) => G.EvolutionTreeService.AllNodes.Single(n => n.name == name);
 
         public virtual void Dispose()
         {

@@ -93,7 +93,7 @@ namespace Tests
 
         private static AchievementSO Achievement(string name) => G.AchievementService.AllAchievements.Single(a => a.name == name);
 
-        private static void Buy(string name) => G.EvolutionTreeService.Purchase(G.EvolutionTreeService.AllNodes.Single(n => n.name == name));
+        private static void Buy(string name) => G.EvolutionTreeService.Purchase(Node(name));
 
         private static void PlayEvent(int? strategy)
         {

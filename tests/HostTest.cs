@@ -51,8 +51,6 @@ namespace Tests
             return FormattableString.Invariant($"{centre.x} {centre.y}");
         }
 
-        protected static EvolutionNodeSO Node(string name) => G.EvolutionTreeService.AllNodes.Single(n => n.name == name);
-
         /// <summary>Clicks a node's button in the open tree, then the detail panel's open button.</summary>
         protected string Buy(string node)
         {

@@ -17,8 +17,6 @@ namespace Tests
 
         private static EvolutionTreeService Tree => G.EvolutionTreeService;
 
-        private static EvolutionNodeSO Node(string name) => Tree.AllNodes.Single(n => n.name == name);
-
         private static void Enrich()
         {
             G.ResourceService.Tick(1f, 1f, 10_000f, 10_000f);
