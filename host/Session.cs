@@ -123,6 +123,13 @@ namespace Host
         private static string Hex(Color c)
             => $"#{(int)(c.r * 255):X2}{(int)(c.g * 255):X2}{(int)(c.b * 255):X2}{(c.a < 1f ? ((int)(c.a * 255)).ToString("X2") : string.Empty)}";
 
+        /// <summary>The centre point in screen pixels.</summary>
+        private static string At(Component component)
+        {
+            Vector2 centre = ((RectTransform)component.transform).WorldRect.center;
+            return string.Format(CultureInfo.InvariantCulture, "at ({0:0}, {1:0})", centre.x, centre.y);
+        }
+
         private static string Describe(Component component)
         {
             switch (component)
@@ -132,12 +139,11 @@ namespace Host
                 case Image image when !image.enabled:
                     return "image off";
                 case Image image:
-                    return image.sprite != null ? $"image {image.sprite.name}" : $"image {Hex(image.color)}";
+                    return $"image {(image.sprite != null ? image.sprite.name : Hex(image.color))} {At(image)}";
                 case Graphic graphic when graphic.MeshTriangles >= 0:
                     return $"{graphic.MeshTriangles} triangles";
                 case Button button:
-                    Vector2 centre = ((RectTransform)button.transform).WorldRect.center;
-                    return string.Format(CultureInfo.InvariantCulture, "button at ({0:0}, {1:0}){2}", centre.x, centre.y, button.interactable ? string.Empty : " disabled");
+                    return $"button {At(button)}{(button.interactable ? string.Empty : " disabled")}";
                 case Slider slider:
                     return string.Format(CultureInfo.InvariantCulture, "slider {0:0.00}", slider.value);
                 case TMP_Dropdown dropdown:

@@ -25,7 +25,7 @@ namespace Tests
         }
 
         /// <summary>The game's own start of its services.</summary>
-        protected static void Boot() => new GameBootstrap().Initialize(new AudioMixer("SFX", "Music"));
+        protected static void Boot() => new GameBootstrap().Initialize(new AudioMixer());
 
         /// <summary>A shipped evolution node of the booted tree, by its asset name.</summary>
         protected static EvolutionNodeSO Node(string name) => G.EvolutionTreeService.AllNodes.Single(n => n.name == name);

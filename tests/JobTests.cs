@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Host;
 using LORMEVIA.Core;
 using LORMEVIA.Gameplay.Events;
@@ -82,6 +84,21 @@ namespace Tests
             Assert.Equal((1280, 720), (Screen.width, Screen.height));
             Assert.Equal(1f, Find("Background").transform.localScale.x);
         }
+
+        [Fact]
+        public void Parallax_MovesTheNearLayerFurtherThanTheFar_AwayFromTheCursor()
+        {
+            string before = Run("show");
+
+            string after = Run("move 1920 540", "wait 2", "show");
+
+            float far = ShownX(after, "Layer_Far") - ShownX(before, "Layer_Far");
+            float near = ShownX(after, "Layer_Near") - ShownX(before, "Layer_Near");
+            Assert.True(near < far && far < 0f, $"near moved {near}, far {far}");
+        }
+
+        private static float ShownX(string screen, string name)
+            => float.Parse(Regex.Match(screen, name + @": image \w+ at \((-?\d+),").Groups[1].Value, CultureInfo.InvariantCulture);
 
         [Fact]
         public void ResourceTick_AddsTheBoughtNodesRates()

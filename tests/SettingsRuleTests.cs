@@ -10,7 +10,7 @@ namespace Tests
 {
     public class SettingsRuleTests : EngineTest
     {
-        private readonly AudioMixer _mixer = new AudioMixer("SFX", "Music");
+        private readonly AudioMixer _mixer = new AudioMixer();
 
         [Fact]
         public void FormerMasterVolume_CarriesOverAsSfxVolume_UntilAnSfxVolumeIsSaved()

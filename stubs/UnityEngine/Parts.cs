@@ -16,7 +16,10 @@ namespace UnityEngine
             => new AudioClip { name = name, _length = (float)lengthSamples / frequency };
     }
 
-    /// <summary>The speaker: each sound started prints one line with the clip's name and the source's volume.</summary>
+    /// <summary>
+    /// The speaker: each sound started prints one line with the clip's name, the source's volume and,
+    /// when it plays through a mixer group, that group's level.
+    /// </summary>
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -33,8 +36,11 @@ namespace UnityEngine
 
         private void Print(AudioClip sound)
         {
-            if (sound != null)
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[sound] {0} (volume {1:0.00})", sound.name, volume));
+            if (sound == null)
+                return;
+            AudioMixerGroup group = outputAudioMixerGroup;
+            string level = group == null ? string.Empty : string.Format(CultureInfo.InvariantCulture, ", {0} {1:0.0} dB", group.name, group.Level);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[sound] {0} (volume {1:0.00}{2})", sound.name, volume, level));
         }
     }
 
@@ -130,19 +136,24 @@ namespace UnityEngine.Audio
 {
     public sealed class AudioMixerGroup : Object
     {
+        [NonSerialized] internal AudioMixer Mixer;
+        [NonSerialized] internal string VolumeName;
+
+        /// <summary>The group's exposed volume in dB; 0 until it is set.</summary>
+        internal float Level => Mixer.GetFloat(VolumeName, out float db) ? db : 0f;
     }
 
-    /// <summary>Keeps its exposed values; SetFloat changes no sound.</summary>
+    /// <summary>Keeps its exposed values, each group's volume among them; SetFloat changes no sound.</summary>
     public sealed class AudioMixer : Object
     {
         private readonly Dictionary<string, float> _values = new Dictionary<string, float>();
         private readonly List<AudioMixerGroup> _groups = new List<AudioMixerGroup>();
 
-        /// <summary>A mixer with the named groups (in Unity, an asset made in the editor).</summary>
-        public AudioMixer(params string[] groups)
+        /// <summary>A mixer with the named groups, each volume exposed under its name (in Unity, an asset made in the editor).</summary>
+        public AudioMixer(params (string group, string volume)[] groups)
         {
-            foreach (string group in groups)
-                _groups.Add(new AudioMixerGroup { name = group });
+            foreach ((string group, string volume) in groups)
+                _groups.Add(new AudioMixerGroup { name = group, Mixer = this, VolumeName = volume });
         }
 
         public bool SetFloat(string name, float value)
