@@ -20,6 +20,9 @@ namespace Tests
             var layout = EvolutionTreeLayout.Generate(nodes);
 
             Assert.Equal(nodes.Count, layout.Positions.Count);
+            // Genetics come only from nodes' rates, so one must be owned or affordable from the start.
+            Assert.Contains(nodes, n => n.GeneticsRateBonus > 0f
+                && (G.EvolutionTreeService.IsPurchased(n) || n.GeneticsCost <= G.ResourceService.Genetics));
             var strings = nodes.SelectMany(n => n.Effects.Prepend(n.DisplayName))
                 .Concat(UnityEngine.Resources.LoadAll<GameEventSO>("GameEvents").SelectMany(Strings))
                 .ToList();
