@@ -344,13 +344,18 @@ namespace Tests
         }
 
         [Fact]
-        public void Music_PlaysTheClipsInTurn()
+        public void Music_PlaysTheClipsInTurn_FadingOutBeforeEachEnds()
         {
-            string output = Run("wait 25");
+            AudioSource music = Find("Music").GetComponent<AudioSource>();
+            AudioClip first = music.clip;
 
-            var tracks = output.Split('\n').Where(l => l.StartsWith("[sound] Track_")).Select(l => l.Split(' ')[1]).ToList();
-            Assert.Equal(2, tracks.Count);
-            Assert.Equal(2, tracks.Distinct().Count());
+            string output = Run(FormattableString.Invariant($"wait {first.length - 0.1f}"));
+            Assert.DoesNotContain("[sound] Track_", output);
+            Assert.True(music.volume < 0.1f, $"volume {music.volume} just before the end");
+
+            output = Run("wait 0.2");
+            Assert.Contains("[sound] Track_", output);
+            Assert.NotEqual(first, music.clip);
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace LORMEVIA.AudioSystem
                 yield return StartCoroutine(FadeSource(0f, targetVolume, fadeDuration));
 
                 // 2. Ждем до начала плавного затухания конца трека
-                yield return new WaitForSeconds(nextClip.length - fadeDuration);
+                yield return new WaitForSeconds(nextClip.length - fadeDuration * 2f);
 
                 // 3. Плавно затухаем до нуля перед сменой трека
                 yield return StartCoroutine(FadeSource(targetVolume, 0f, fadeDuration));
