@@ -165,6 +165,11 @@ namespace Tests
             Run("wait 0.02");
             Assert.Equal(110f, G.ResourceService.Energy);
 
+            Find("SpawnArea").GetComponent<OrbEaterSpawner>().SetMaxOrbEaters(1);
+            Object.Destroy(eater.gameObject);
+            Run("wait 2.1");
+            eater = Object.FindObjectsByType<OrbEater>(FindObjectsSortMode.None).Single();
+
             G.ResourceService.AddEnergy(500f);
             G.ResourceService.AddAdaptation(10f);
             G.ResourceService.Tick(1f, 1f, 0f, 50f);

@@ -26,8 +26,8 @@ namespace LORMEVIA.Gameplay.OrbEaters
         [SerializeField] private Sprite orbEaterSprite;
 
         /// <summary>
-        /// Destroyed eaters stay in this list until SetSprite prunes them, so the cap counts them
-        /// too.
+        /// Destroyed eaters are pruned before each cap check and by SetSprite, so the cap counts
+        /// live eaters only.
         /// </summary>
         private readonly List<OrbEater> _spawnedOrbEaters = new List<OrbEater>();
 
@@ -49,6 +49,7 @@ namespace LORMEVIA.Gameplay.OrbEaters
                 // the next spawn check.
                 var events = G.GameEventService;
                 yield return new WaitForSeconds(spawnIntervalSeconds);
+                _spawnedOrbEaters.RemoveAll(orbEater => orbEater == null);
                 // The cap is multiplied as a float, e.g. 10 × 1.5 allows up to 15 eaters; a
                 // multiplier of 0 stops all spawning.
                 if (_spawnedOrbEaters.Count < maxOrbEaters * events.OrganismRateStrategyMultiplier)
