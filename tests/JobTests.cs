@@ -83,6 +83,11 @@ namespace Tests
 
             Assert.Equal((1280, 720), (Screen.width, Screen.height));
             Assert.Equal(1f, Find("Background").transform.localScale.x);
+
+            Screen.SetResolution(1280, 1024, FullScreenMode.Windowed);
+            Run("wait 0.02");
+            Transform background = Find("Background").transform;
+            Assert.True(((RectTransform)background).rect.height * background.localScale.y >= 1024f);
         }
 
         [Fact]

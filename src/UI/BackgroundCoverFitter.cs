@@ -48,9 +48,9 @@ namespace LORMEVIA.UI
             // Высота холста в единицах референса.
             float refHeight = _scaler != null ? _scaler.referenceResolution.y : canvasSize.y;
             float ux = canvasSize.x / _baseSize.x;
-            // Extra canvas height beyond the reference, per side. Reference 1080, canvas 1200 and
-            // base height 1080 give over = 60 and uh = 1 + 60/540 ≈ 1.11.
-            float over = Mathf.Max(0f, (canvasSize.y - refHeight) * 0.5f);
+            // Extra canvas height beyond the image's base height, per side. Canvas 1200 and base
+            // height 1080 give over = 60 and uh = 1 + 60/540 ≈ 1.11.
+            float over = Mathf.Max(0f, (canvasSize.y - _baseSize.y) * 0.5f);
             float uh = 1f + over / (_baseSize.y * 0.5f);
 
             // The floor of 1 means the image is never shrunk below its authored size.
