@@ -288,6 +288,8 @@ namespace Tests
             Run("click Button_Start", "wait 20.1");
             GameEventSO ev = G.GameEventService.CurrentEvent;
             Assert.Equal(ev.Strategies[0].PermanentConsequence2.GetLocalizedString(), Text("Text_Permanent2"));
+            Assert.Equal(ev.Strategies.Count(s => s.PermanentConsequence2 != null),
+                EngineLoop.AllGameObjects().Count(go => go.activeInHierarchy && go.name == "Text_Permanent2"));
 
             Run("wait 15.1");
 

@@ -37,18 +37,13 @@ namespace LORMEVIA.Gameplay.Events
             strategyCardImage.sprite = strategy.Icon;
             strategyCardImage.enabled = strategy.Icon != null;
 
-            // A null localized field leaves that line as it was, so a reused card can keep text
-            // from the previous strategy.
-            if (strategy.Description != null)
-                SetLine(strategyDescription, strategy.Description.GetLocalizedString());
-            if (strategy.TemporaryEffect1 != null)
-                SetLine(temporary1Text, strategy.TemporaryEffect1.GetLocalizedString());
-            if (strategy.TemporaryEffect2 != null)
-                SetLine(temporary2Text, strategy.TemporaryEffect2.GetLocalizedString());
-            if (strategy.PermanentConsequence1 != null)
-                SetLine(permanent1Text, strategy.PermanentConsequence1.GetLocalizedString());
-            if (strategy.PermanentConsequence2 != null)
-                SetLine(permanent2Text, strategy.PermanentConsequence2.GetLocalizedString());
+            // A null localized field hides its line, so a reused card keeps no text from the
+            // previous strategy.
+            SetLine(strategyDescription, strategy.Description?.GetLocalizedString());
+            SetLine(temporary1Text, strategy.TemporaryEffect1?.GetLocalizedString());
+            SetLine(temporary2Text, strategy.TemporaryEffect2?.GetLocalizedString());
+            SetLine(permanent1Text, strategy.PermanentConsequence1?.GetLocalizedString());
+            SetLine(permanent2Text, strategy.PermanentConsequence2?.GetLocalizedString());
             // A null impulse line hides impulseText, so the card shows no discount row.
             SetLine(impulseText, BuildImpulseLine(strategy));
 
