@@ -217,13 +217,19 @@ namespace Tests
             Assert.True(G.EvolutionTreeService.IsPurchased(Node("Cilia")));
             Assert.Contains("[sound] AnimateNode", output);
             Assert.True(Find("Connections").GetComponent<EvolutionConnections>().MeshTriangles > segments);
-            Transform icon = Object.FindObjectsByType<EvolutionNodeButtonView>(FindObjectsSortMode.None)
-                .Single(v => v.Node == Node("Cilia")).transform.Find("Image_Icon");
+            EvolutionNodeButtonView view = Object.FindObjectsByType<EvolutionNodeButtonView>(FindObjectsSortMode.None)
+                .Single(v => v.Node == Node("Cilia"));
+            Transform icon = view.transform.Find("Image_Icon");
             Assert.Equal(0f, icon.localScale.x);
+            view.Bind(view.Node, EvolutionNodeState.Purchased, false, null);
 
             Run("wait 1.1");
             Assert.Equal(1f, icon.localScale.x);
             Assert.False(icon.GetComponent<Animator>().enabled);
+
+            view.PlayLevelUpAnimation();
+            Run("wait 1.1");
+            Assert.Equal(1f, icon.localScale.x);
         }
 
         [Fact]

@@ -72,8 +72,9 @@ namespace LORMEVIA.Gameplay.Evolution
 
             iconImage.sprite = node.Icon;
             // Re-read here because Bind can run after Awake on a prefab whose icon scale was
-            // changed in between.
-            _iconBaseScale = iconImage.rectTransform.localScale;
+            // changed in between; not while a level-up animation drives the scale.
+            if (_iconAnimator == null || !_iconAnimator.enabled)
+                _iconBaseScale = iconImage.rectTransform.localScale;
 
             Refresh(state);
             SetSelected(selected);
