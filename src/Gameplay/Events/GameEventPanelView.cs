@@ -7,8 +7,8 @@ using UnityEngine.UI;
 namespace LORMEVIA.Gameplay.Events
 {
     /// <summary>
-    /// Overlay that shows the current event's title, description, icon and remaining active time
-    /// whenever an event exists.
+    /// Overlay that shows the current event's title, description, icon and remaining selection or
+    /// active time whenever an event exists.
     /// </summary>
     public class GameEventPanelView : MonoBehaviour
     {
@@ -70,11 +70,11 @@ namespace LORMEVIA.Gameplay.Events
 
         private void RefreshCountdown()
         {
-            // During Selection, ActiveEventTimeRemaining still holds 0 or a stale value, so the
-            // label may not reflect the selection timer.
+            // During Selection the label counts down the selection timer.
             if (G.GameEventService.CurrentEvent == null)
                 return;
-            int remaining = Mathf.CeilToInt(G.GameEventService.ActiveEventTimeRemaining);
+            int remaining = Mathf.CeilToInt(G.GameEventService.Phase == GameEventPhase.Selection
+                ? G.GameEventService.SelectionTimeRemaining : G.GameEventService.ActiveEventTimeRemaining);
             timeRemainingText.text = $"{remaining}с";
         }
     }

@@ -271,6 +271,9 @@ namespace LORMEVIA.Gameplay.Evolution
             _adaptationCostText.text = string.Empty;
 
             _openNodeButton.interactable = false;
+            Image purchaseButtonImage = _openNodeButton.GetComponent<Image>();
+            if (purchaseButtonImage != null && purchaseButtonImage.material != null)
+                purchaseButtonImage.material.SetFloat("ShinyEnabled", 0f);
         }
 
         private void OnNodeSelectionChanged() => Refresh(playInsufficientAnimations: true);
