@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace LORMEVIA.UI
 {
@@ -15,7 +14,6 @@ namespace LORMEVIA.UI
     {
         private RectTransform _rect;
         private RectTransform _canvasRect;
-        private CanvasScaler _scaler;
         private Vector2 _baseSize;
         private Vector2 _lastCanvasSize;
 
@@ -27,7 +25,6 @@ namespace LORMEVIA.UI
 
             Canvas canvas = GetComponentInParent<Canvas>().rootCanvas;
             _canvasRect = (RectTransform)canvas.transform;
-            _scaler = canvas.GetComponent<CanvasScaler>();
         }
 
         private void Update()
@@ -45,8 +42,6 @@ namespace LORMEVIA.UI
         {
             if (_baseSize.x <= 0f || _baseSize.y <= 0f) return;
 
-            // Высота холста в единицах референса.
-            float refHeight = _scaler != null ? _scaler.referenceResolution.y : canvasSize.y;
             float ux = canvasSize.x / _baseSize.x;
             // Extra canvas height beyond the image's base height, per side. Canvas 1200 and base
             // height 1080 give over = 60 and uh = 1 + 60/540 ≈ 1.11.
