@@ -24,7 +24,7 @@ namespace LORMEVIA.Gameplay.Events
         [SerializeField] private AudioClip strategySelectSound;
 
         private int _eventCountdown;
-        private int _stategyDuration = 20;
+        private int _strategyDuration = 20;
         private int _eventDuration = 10;
 
         private void OnEnable()

@@ -76,7 +76,7 @@ namespace LORMEVIA.Gameplay.Events
                     SelectionTimeRemaining -= deltaTime;
                     if (SelectionTimeRemaining <= 0f)
                     {
-                        ResolveNoChoise();
+                        ResolveNoChoice();
                     }
                     break;
 
@@ -133,7 +133,7 @@ namespace LORMEVIA.Gameplay.Events
             Changed?.Invoke();
         }
 
-        private void ResolveNoChoise()
+        private void ResolveNoChoice()
         {
             G.ResourceService.AddAdaptation(CurrentEvent.NoChoiceAdaptationPoints);
             AdaptationPointsAwarded?.Invoke(CurrentEvent.NoChoiceAdaptationPoints);
