@@ -58,10 +58,9 @@ namespace LORMEVIA.Core.Settings
             _mixer = mixer;
 
             // Falls back to the former master volume key so that value carries over as SFX volume.
-            float legacyMaster = PlayerPrefs.HasKey(SfxVolumeKey)
+            SfxVolume = PlayerPrefs.HasKey(SfxVolumeKey)
                 ? PlayerPrefs.GetFloat(SfxVolumeKey)
                 : PlayerPrefs.GetFloat(LegacyMasterVolumeKey, DefaultSfxVolume);
-            SfxVolume = legacyMaster;
 
             MusicVolume = PlayerPrefs.GetFloat(MusicVolumeKey, DefaultMusicVolume);
             LanguageCode = PlayerPrefs.GetString(LanguageKey, string.Empty);

@@ -247,8 +247,6 @@ namespace LORMEVIA.Gameplay.Evolution
         /// </summary>
         private void RefreshResourceRequirements(EvolutionNodeSO node)
         {
-            ResourceService resources = G.ResourceService;
-
             _energyCostText.text = NumberFormat.Compact(node.EnergyCost);
             _geneticsCostText.text = NumberFormat.Compact(node.GeneticsCost);
             _adaptationCostText.text = NumberFormat.Compact(G.EvolutionTreeService.GetEffectiveAdaptationCost(node));

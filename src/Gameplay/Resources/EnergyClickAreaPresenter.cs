@@ -14,24 +14,21 @@ namespace LORMEVIA.Gameplay.Resources
 
         void Awake()
         {
-            var evolutionTreeService = G.EvolutionTreeService;
-            evolutionTreeService.Changed += Refresh;
+            G.EvolutionTreeService.Changed += Refresh;
             // Called once here so the level is right before the first Changed event.
             Refresh();
         }
 
         private void OnDestroy()
         {
-            var evolutionTreeService = G.EvolutionTreeService;
             // Unsubscribes because the service can outlive this object, and a destroyed listener
             // would still be invoked.
-            evolutionTreeService.Changed -= Refresh;
+            G.EvolutionTreeService.Changed -= Refresh;
         }
 
         private void Refresh()
         {
-            var evolutionTreeService = G.EvolutionTreeService;
-            clickArea.SetLevel(evolutionTreeService.TotalClickAreaLevel);
+            clickArea.SetLevel(G.EvolutionTreeService.TotalClickAreaLevel);
         }
     }
 }
