@@ -83,10 +83,10 @@ namespace _Project.UI_Scripts
             // becomes 1.0 at the default maxScale.
             _currentScale = Mathf.Clamp(scale, minScale, maxScale);
             treePanel.localScale = new Vector3(_currentScale, _currentScale, _currentScale);
-            UpdateTextScale();
+            UpdateScaleText();
         }
 
-        private void UpdateTextScale()
+        private void UpdateScaleText()
         {
             // F0 rounds the value, so 0.55 shows as "55%".
             currentScaleText.text = $"{_currentScale * 100f:F0}%";
