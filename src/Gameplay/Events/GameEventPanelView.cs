@@ -71,10 +71,11 @@ namespace LORMEVIA.Gameplay.Events
         private void RefreshCountdown()
         {
             // During Selection the label counts down the selection timer.
-            if (G.GameEventService.CurrentEvent == null)
+            var events = G.GameEventService;
+            if (events.CurrentEvent == null)
                 return;
-            int remaining = Mathf.CeilToInt(G.GameEventService.Phase == GameEventPhase.Selection
-                ? G.GameEventService.SelectionTimeRemaining : G.GameEventService.ActiveEventTimeRemaining);
+            int remaining = Mathf.CeilToInt(events.Phase == GameEventPhase.Selection
+                ? events.SelectionTimeRemaining : events.ActiveEventTimeRemaining);
             timeRemainingText.text = $"{remaining}с";
         }
     }
